@@ -300,7 +300,7 @@ namespace DranoRel
             this.Visible = false;
             notifyIcon.Visible = true;
             ShowInTaskbar = false;
-            this.Hide();
+            this.BeginInvoke(new MethodInvoker(this.Hide));
             ControllaFile.Run(this, Settings.Default.PathFilePDF);
             controllaTelematici.Run(this, Settings.Default.PathFileTelematici);
             if (!Directory.Exists(Settings.Default.PathFileMessaggi))
@@ -340,7 +340,7 @@ namespace DranoRel
             AutoUpdater.OpenDownloadPage = false;
             CultureInfo culturaInfo = System.Globalization.CultureInfo.CreateSpecificCulture("it-IT");
             AutoUpdater.CurrentCulture = culturaInfo;
-            AutoUpdater.Start("http://updates.example/ftpnet/-update-/DranoRel.xml");
+            AutoUpdater.Start(Settings.Default.UrlAggiornamenti);
         }
         private void CTRLEsecuzioneAutomatica()
         {

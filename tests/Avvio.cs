@@ -30,9 +30,9 @@ namespace DranoRel.Tests
             Attendi(() => !this.form.Visible);
             return this.form;
         }
-        protected static void Attendi(Func<bool> condizione, double secondi = 20)
+        protected static void Attendi(Func<bool> condizione)
         {
-            DateTime fine = DateTime.Now.AddSeconds(secondi);
+            DateTime fine = DateTime.Now.AddSeconds(20);
             while (!condizione() && DateTime.Now < fine)
             {
                 Application.DoEvents();

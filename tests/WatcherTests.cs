@@ -72,13 +72,15 @@ namespace DranoRel.Tests
         {
             this.Avvia("0");
             Directory.CreateDirectory(Settings.Default.PathFileTelematici);
-            Attendi(() => System.IO.File.Exists(this.Scrivi(Settings.Default.PathFileTelematici, "f24.html", "<html/>")) && this.Balloon == "Apertura HTML in corso..");
+            // The folder is watched from the next Resetta, at a tick of timer1: the file is written until it is handed on.
+            string file = Path.Combine(Settings.Default.PathFileTelematici, "f24.html");
+            Attendi(() => this.Scrivi(Settings.Default.PathFileTelematici, "f24.html", "<html/>") != null && this.Balloon == "Apertura HTML in corso..");
             this.Balloon = "";
-            System.IO.File.AppendAllText(Path.Combine(Settings.Default.PathFileTelematici, "f24.html"), "<p/>");
+            System.IO.File.AppendAllText(file, "<p/>");
             Pompa(1.5);
             Assert.Equal("", this.Balloon);
             this.Campo<Watcher>("controllaTelematici").AzzeraListaFileNotificati();
-            System.IO.File.AppendAllText(Path.Combine(Settings.Default.PathFileTelematici, "f24.html"), "<p/>");
+            System.IO.File.AppendAllText(file, "<p/>");
             Attendi(() => this.Balloon == "Apertura HTML in corso..");
         }
         [Fact]

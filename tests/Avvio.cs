@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using DranoRel;
 using DranoRel.Properties;
 using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,10 +13,9 @@ namespace DranoRel.Tests
     {
         protected readonly string cartella = Path.Combine(Path.GetTempPath(), "DranoRelTest" + Guid.NewGuid().ToString("N"));
         protected frmMain form;
-        protected frmMain Avvia(string operazione)
+        protected void Avvia(string operazione)
         {
-            Directory.CreateDirectory(Path.Combine(this.cartella, "pdf"));
-            Settings.Default.PathFilePDF = Path.Combine(this.cartella, "pdf");
+            Settings.Default.PathFilePDF = Directory.CreateDirectory(Path.Combine(this.cartella, "pdf")).FullName;
             Settings.Default.PathFileTelematici = Path.Combine(this.cartella, "telematici");
             Settings.Default.PathFileMessaggi = Path.Combine(this.cartella, "messaggi");
             Settings.Default.PathFatturaElettronica = Path.Combine(this.cartella, "fatturaelettronica");
@@ -28,7 +26,6 @@ namespace DranoRel.Tests
             this.form = new frmMain();
             this.form.Show();
             Attendi(() => !this.form.Visible);
-            return this.form;
         }
         protected static void Attendi(Func<bool> condizione)
         {

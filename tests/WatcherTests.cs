@@ -74,7 +74,11 @@ namespace DranoRel.Tests
             Directory.CreateDirectory(Settings.Default.PathFileTelematici);
             // The folder is watched from the next Resetta, at a tick of timer1: the file is written until it is handed on.
             string file = Path.Combine(Settings.Default.PathFileTelematici, "f24.html");
-            Attendi(() => this.Scrivi(Settings.Default.PathFileTelematici, "f24.html", "<html/>") != null && this.Balloon == "Apertura HTML in corso..");
+            Attendi(() =>
+            {
+                System.IO.File.WriteAllText(file, "<html/>");
+                return this.Balloon == "Apertura HTML in corso..";
+            });
             this.Balloon = "";
             System.IO.File.AppendAllText(file, "<p/>");
             Pompa(1.5);

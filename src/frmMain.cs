@@ -282,7 +282,10 @@ namespace DranoRel
                     String[] files = System.IO.Directory.GetFiles(Settings.Default.PathFileMessaggi);
                     foreach (string NomeFile in files)
                     {
-                        ElaboraFile(NomeFile);
+                        if (Path.GetExtension(NomeFile).ToUpper().Equals(".MSG"))
+                        {
+                            ElaboraFile(NomeFile);
+                        }
                     }
                 }
             }
@@ -500,8 +503,8 @@ namespace DranoRel
                                         try
                                         {
                                             p.Start();
-                                            p.StandardError.ReadToEnd();
-                                            p.StandardOutput.ReadToEnd();
+                                            p.BeginErrorReadLine();
+                                            p.BeginOutputReadLine();
                                             SetForegroundWindow(p.MainWindowHandle);
                                         }
                                         catch (Exception e)
@@ -587,6 +590,7 @@ namespace DranoRel
                                 }
                                 try { System.IO.File.Delete(NomeFile); } catch (Exception) { }
                             }
+                            try { System.IO.File.Delete(NomeFile); } catch (Exception) { }
                         }
                         else
                         {

@@ -35,6 +35,15 @@ namespace DranoRel.Tests
             string cartella = this.Scrivi(Settings.Default.PathFileMessaggi, "APRICARTELLA1.msg", this.cartella);
             Attendi(() => !System.IO.File.Exists(cartella));
             Assert.Equal("Apertura cartella in corso..", this.Balloon);
+            // An unknown message is deleted too, and another file in the folder is handed on once, not at each tick.
+            string altro = this.Scrivi(Settings.Default.PathFileMessaggi, "ALTRO.msg", "");
+            Attendi(() => !System.IO.File.Exists(altro));
+            this.Balloon = "";
+            this.Scrivi(Settings.Default.PathFileMessaggi, "nota.txt", "");
+            Attendi(() => this.Balloon == "Apertura cartella in corso..");
+            this.Balloon = "";
+            Pompa(6);
+            Assert.Equal("", this.Balloon);
         }
         [Fact]
         public void MessaggioMeetingTvCopiaIlProgrammaColNomeDelMessaggio()

@@ -8,7 +8,6 @@ using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using System.Globalization;
 namespace DranoRel
 {
     public class frmMain : Form
@@ -296,7 +295,7 @@ namespace DranoRel
         }
         private void frmMain_Load(object sender, EventArgs e)
         {
-            this.lblVersione.Text = "ver. " + Application.ProductVersion.ToString();
+            this.lblVersione.Text = "ver. " + Application.ProductVersion;
             StreamWriter writer = new StreamWriter(Path.GetDirectoryName(Application.ExecutablePath) + "\\VelbeZaSyncStarted.gb");
             writer.Close();
             notifyIcon.Text = "VelbeZaService";
@@ -341,8 +340,7 @@ namespace DranoRel
         {
             AutoUpdater.LetUserSelectRemindLater = false;
             AutoUpdater.OpenDownloadPage = false;
-            CultureInfo culturaInfo = System.Globalization.CultureInfo.CreateSpecificCulture("it-IT");
-            AutoUpdater.CurrentCulture = culturaInfo;
+            AutoUpdater.CurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture("it-IT");
             AutoUpdater.Start(Settings.Default.UrlAggiornamenti);
         }
         private void CTRLEsecuzioneAutomatica()
@@ -498,7 +496,6 @@ namespace DranoRel
                                         p.StartInfo.UseShellExecute = false;
                                         p.StartInfo.FileName = AppName;
                                         p.StartInfo.RedirectStandardError = true;
-                                        p.StartInfo.RedirectStandardOutput = true;
                                         p.StartInfo.RedirectStandardOutput = true;
                                         try
                                         {

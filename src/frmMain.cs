@@ -245,7 +245,7 @@ namespace DranoRel
             this.ResumeLayout(false);
             this.PerformLayout();
         }
-        Watcher ControllaFile = new Watcher();
+        Watcher controllaPDF = new Watcher();
         Watcher controllaTelematici = new Watcher();
         Watcher controllaMessaggi = new Watcher();
         Watcher controllaFatturaElettronica = new Watcher();
@@ -257,13 +257,13 @@ namespace DranoRel
         {
             contaTimer++;
             contaUpdate++;
-            ControllaFile.Resetta();
+            controllaPDF.Resetta();
             controllaTelematici.Resetta();
             controllaMessaggi.Resetta();
             controllaFatturaElettronica.Resetta();
             if (contaTimer > 10)
             {
-                ControllaFile.AzzeraListaFileNotificati();
+                controllaPDF.AzzeraListaFileNotificati();
                 controllaTelematici.AzzeraListaFileNotificati();
                 controllaMessaggi.AzzeraListaFileNotificati();
                 controllaFatturaElettronica.AzzeraListaFileNotificati();
@@ -303,7 +303,7 @@ namespace DranoRel
             notifyIcon.Visible = true;
             ShowInTaskbar = false;
             this.BeginInvoke(new MethodInvoker(this.Hide));
-            ControllaFile.Run(this, Settings.Default.PathFilePDF);
+            controllaPDF.Run(this, Settings.Default.PathFilePDF);
             controllaTelematici.Run(this, Settings.Default.PathFileTelematici);
             if (!Directory.Exists(Settings.Default.PathFileMessaggi))
             {
